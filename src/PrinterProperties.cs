@@ -1,0 +1,57 @@
+using System.IO;
+using System.Reflection;
+using PaperCutPrinterInstallation.ViewModels;
+
+namespace PaperCutPrinterInstallation
+{
+    /// <summary>
+    /// Reads printer constants from Definitions by field name, so the selected printer type and OS
+    /// decide which fields apply.
+    /// </summary>
+    internal static class PrinterProperties
+    {
+        internal static Definitions.PrinterType PrinterType { get; private set; }
+        private static Definitions.OS OS;
+
+        internal static void SetPrinterType(Definitions.PrinterType printerType)
+        {
+            PrinterType = printerType;
+        }
+
+        internal static void SetOS(Definitions.OS os)
+        {
+            OS = os;
+        }
+
+        /// <summary>
+        /// The field name is built from the prefix, then the OS name when includeArchitecture is
+        /// true, then the printer type name. A missing field gives default: null for strings and 0
+        /// for ints.
+        /// </summary>
+        private static T? GetCustomFieldValue<T>(string fieldName, bool includeArchitecture = true)
+        {
+            var osSpecificField = fieldName + (includeArchitecture ? OS.ToString() : string.Empty) + PrinterType.ToString();
+            var driverMacNameField = typeof(Definitions).GetField(osSpecificField, BindingFlags.Static | BindingFlags.NonPublic);
+            var driverMacName = driverMacNameField?.GetValue(null);
+            // This cast throws when the field exists but holds another type than T.
+            return driverMacName is null ? default : (T)driverMacName;
+        }
+
+        internal static string? GetApiCallUrl => GetCustomFieldValue<string>("ApiCallUrl", false);
+        internal static string? GetDriverDownloadUrl => GetCustomFieldValue<string>("DriverUrl");
+        internal static string? GetDriverFileName => GetCustomFieldValue<string>("DriverFileName");
+        internal static string? GetDriverFilePath => GetCustomFieldValue<string>("DriverFilePath");
+        /// <summary>
+        /// Throws when either field is missing, because Path.Combine rejects null.
+        /// </summary>
+        internal static string GetDriverFileFullName => Path.Combine(GetDriverFilePath!, GetDriverFileName!);
+        internal static string? GetName => GetCustomFieldValue<string>("PrinterName", false);
+        internal static string? GetNameLegacy => GetCustomFieldValue<string>("PrinterNameLegacy", false);
+        internal static string? GetDriverName => GetCustomFieldValue<string>("PrinterDriverName", false);
+        internal static string? GetDriverExtractionPath => GetCustomFieldValue<string>("PrinterDriverExtractionPath", false);
+        internal static int GetMajorVersion => GetCustomFieldValue<int>("CurrentMajorDriverVersion");
+        internal static int GetMinorVersion => GetCustomFieldValue<int>("CurrentMinorDriverVersion");
+        internal static string GetPrinterDescription => PrinterType.GetDescription();
+        internal static string? GetDriverMacPackageName => GetCustomFieldValue<string>("DriverPackageName");
+    }
+}
