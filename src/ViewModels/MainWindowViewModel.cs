@@ -1,7 +1,7 @@
 using Avalonia.Media;
 using PaperCutPrinterInstallation.Interfaces;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -22,7 +22,7 @@ namespace PaperCutPrinterInstallation.ViewModels
     /// View model for the setup window: the sign-in fields, the fetched queue URL, the
     /// driver/settings/printer status flags and the install commands.
     /// </summary>
-    public class MainWindowViewModel : ViewModelBase
+    public partial class MainWindowViewModel : ViewModelBase
     {
         #region Private fields
 
@@ -51,11 +51,34 @@ namespace PaperCutPrinterInstallation.ViewModels
             Windows
         }
 
-        [Reactive] public bool IsPlotterMode { get; private set; }
+        [Reactive] public partial bool IsPlotterMode { get; private set; }
 
-        [Reactive] public bool IsWindows { get; private set; }
+        [Reactive] public partial bool IsWindows { get; private set; }
 
-        [Reactive] public string ResultText { get; set; }
+        [Reactive] public partial string ResultText { get; set; }
+
+        #endregion
+
+        #region Constructor
+
+        public MainWindowViewModel(ICloseable parentCloseable)
+        {
+            this.parentCloseable = parentCloseable;
+            Results = new ObservableCollection<string>();
+            ResultText = string.Empty;
+            currentDriverVersion = string.Empty;
+            usernameText = string.Empty;
+            passwordText = string.Empty;
+            currentReceivedUrl = string.Empty;
+            printerSelectionState = string.Empty;
+
+            OnGetUrlClick = ReactiveCommand.CreateFromTask(GetUrlClick, CanExecuteGetUrl());
+            OnCopyUrlClick = ReactiveCommand.CreateFromTask(CopyUrlClick, IsCopyUrlEnabled());
+            OnInstallDriverClick = ReactiveCommand.CreateFromTask(InstallDriverClick, CanExecuteInstallDriver());
+            OnCreatePrinterClick = ReactiveCommand.CreateFromTask(CreatePrinterClick, CanExecuteCreatePrinter());
+            OnInstallSettingsClick = ReactiveCommand.CreateFromTask(InstallSettingsClick, CanExecuteInstallSettings());
+            OnSetPlotterModeClick = ReactiveCommand.CreateFromTask(SetPlotterModeClick, CanExecutePlotterEeg());
+        }
 
         #endregion
 
