@@ -1,0 +1,71 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.LogicalTree;
+using System.Reactive.Linq;
+using Xunit;
+
+namespace PaperCutPrinterInstallation.Tests;
+
+public class MainWindowTests
+{
+    [AvaloniaFact]
+    public async Task StartLogsTheOsAndSelectsTheDefaultPrinter()
+    {
+        var (window, _) = await TestApp.StartAsync();
+
+        Assert.Contains("Init - running on Linux", window.FindControl<TextBox>("txtOutput")!.Text);
+        Assert.Equal("Ricoh C5510 - NEU", window.GetLogicalDescendants().OfType<ComboBox>().Single().SelectedItem);
+    }
+
+    [AvaloniaFact]
+    public async Task ChoosingAPrinterTypeSetsItClearsTheUrlAndChecksItsDriver()
+    {
+        var (window, model) = await TestApp.StartAsync();
+        var driverFile = Path.Combine("/tmp", Definitions.DriverFileNameLinuxTM350);
+        File.WriteAllText(driverFile, "*PPD-Adobe: \"4.3\"");
+        try
+        {
+            model.CurrentReceivedUrl = "https://webprint.example:9164/printers/Follow-Me-Ricoh";
+            var comboBox = window.GetLogicalDescendants().OfType<ComboBox>().Single();
+
+            comboBox.SelectedItem = Definitions.PrinterType.TM350.GetDescription();
+
+            Assert.Equal(Definitions.PrinterType.TM350, PrinterProperties.PrinterType);
+            Assert.False(model.IsCurrentUrlAvailable);
+            Assert.Equal(Definitions.DriverFoundText, model.DriverInstallStateText);
+
+            comboBox.SelectedItem = Definitions.PrinterType.GP4600S.GetDescription();
+
+            Assert.Equal(Definitions.DriverNotFoundText, model.DriverInstallStateText);
+        }
+        finally
+        {
+            File.Delete(driverFile);
+        }
+    }
+
+    [AvaloniaFact]
+    public async Task GetUrlNeedsUserNameAndPassword()
+    {
+        var (window, model) = await TestApp.StartAsync();
+
+        window.FindControl<TextBox>("txtUsername")!.Text = "test.user.2023@school.example";
+        Assert.False(await model.OnGetUrlClick.CanExecute.FirstAsync());
+
+        window.FindControl<TextBox>("txtPassword")!.Text = "secret";
+        Assert.True(await model.OnGetUrlClick.CanExecute.FirstAsync());
+    }
+
+    [AvaloniaFact]
+    public async Task CloseClosesTheWindow()
+    {
+        var (window, _) = await TestApp.StartAsync();
+        var closed = false;
+        window.Closed += (_, _) => closed = true;
+
+        var closeButton = window.GetLogicalDescendants().OfType<Button>().Single(b => Equals(b.Content, "Schliessen"));
+        closeButton.Command!.Execute(null);
+
+        Assert.True(closed);
+    }
+}
