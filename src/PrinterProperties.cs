@@ -37,8 +37,18 @@ namespace PaperCutPrinterInstallation
             return driverMacName is null ? default : (T)driverMacName;
         }
 
-        internal static string? GetApiCallUrl => GetCustomFieldValue<string>("ApiCallUrl", false);
-        internal static string? GetDriverDownloadUrl => GetCustomFieldValue<string>("DriverUrl");
+        /// <summary>
+        /// The environment variable PAPERCUT_SERVER (e.g. http://127.0.0.1:9180), when set, gives
+        /// the scheme, host and port of the server URLs; their path and query stay.
+        /// </summary>
+        private static string? OnConfiguredServer(string? url)
+        {
+            var server = Environment.GetEnvironmentVariable("PAPERCUT_SERVER");
+            return server.IsNullOrEmpty() || url is null ? url : new Uri(new Uri(server!), new Uri(url).PathAndQuery).AbsoluteUri;
+        }
+
+        internal static string? GetApiCallUrl => OnConfiguredServer(GetCustomFieldValue<string>("ApiCallUrl", false));
+        internal static string? GetDriverDownloadUrl => OnConfiguredServer(GetCustomFieldValue<string>("DriverUrl"));
         internal static string? GetDriverFileName => GetCustomFieldValue<string>("DriverFileName");
         internal static string? GetDriverFilePath => GetCustomFieldValue<string>("DriverFilePath");
         /// <summary>
