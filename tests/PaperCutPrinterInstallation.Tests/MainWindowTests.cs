@@ -1,4 +1,8 @@
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Input;
+using Avalonia.Threading;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using System.Reactive.Linq;
@@ -15,6 +19,33 @@ public class MainWindowTests
 
         Assert.Contains("Init - running on Linux", window.FindControl<TextBox>("txtOutput")!.Text);
         Assert.Equal("Ricoh C5510 - NEU", window.GetLogicalDescendants().OfType<ComboBox>().Single().SelectedItem);
+        // The settings are Windows registry settings: their row shows only there.
+        Assert.False(window.FindControl<TextBox>("txtSettingsInstallState")!.IsEffectivelyVisible);
+    }
+
+    [AvaloniaFact]
+    public async Task FiveHiddenClicksUnlockThePrinterChoice()
+    {
+        var (window, model) = await TestApp.StartAsync();
+        var comboBox = window.GetLogicalDescendants().OfType<ComboBox>().Single();
+        var hiddenButton = window.FindControl<Button>("btnPlotterMode")!;
+        var point = hiddenButton.TranslatePoint(hiddenButton.Bounds.Center - hiddenButton.Bounds.Position, window)!.Value;
+        void Click()
+        {
+            window.MouseDown(point, MouseButton.Left);
+            window.MouseUp(point, MouseButton.Left);
+            Dispatcher.UIThread.RunJobs();
+        }
+
+        for (var i = 0; i < 4; i++)
+        {
+            Click();
+        }
+        Assert.False(comboBox.IsEnabled);
+
+        Click();
+        Assert.True(comboBox.IsEnabled);
+        Assert.False(await model.OnSetPlotterModeClick.CanExecute.FirstAsync());
     }
 
     [AvaloniaFact]
