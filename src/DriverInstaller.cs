@@ -39,7 +39,7 @@ namespace PaperCutPrinterInstallation
             var result = await handler.GetShellResult(sInfo, false);
             if (result.IsNotNullOrEmpty() && result.Contains(printerTypeText, StringComparison.CurrentCultureIgnoreCase))
             {
-                return result.Split("\r\n").First(l => l.Contains(printerTypeText, StringComparison.InvariantCultureIgnoreCase)).Split(" ").Last();
+                return result.Split(["\r\n", "\n"], StringSplitOptions.None).First(l => l.Contains(printerTypeText, StringComparison.InvariantCultureIgnoreCase)).Split(" ").Last();
             }
             return string.Empty;
         }
@@ -103,7 +103,7 @@ namespace PaperCutPrinterInstallation
                 {
                     using (var stream = await client.GetStreamAsync(downloadUrl))
                     {
-                        using (var fileStream = new FileStream(filePath, FileMode.OpenOrCreate))
+                        using (var fileStream = new FileStream(filePath, FileMode.Create))
                         {
                             await stream.CopyToAsync(fileStream);
                             return filePath;
@@ -111,8 +111,9 @@ namespace PaperCutPrinterInstallation
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LastResult = $"{ex.Message}{ex.InnerException?.Message}";
             }
             return string.Empty;
         }
@@ -145,7 +146,7 @@ namespace PaperCutPrinterInstallation
                 {
                     using (var stream = await client.GetStreamAsync(downloadUrl))
                     {
-                        using (var fileStream = new FileStream(filePath, FileMode.OpenOrCreate))
+                        using (var fileStream = new FileStream(filePath, FileMode.Create))
                         {
                             await stream.CopyToAsync(fileStream);
                             return filePath;
@@ -153,8 +154,9 @@ namespace PaperCutPrinterInstallation
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LastResult = $"{ex.Message}{ex.InnerException?.Message}";
             }
             return string.Empty;
         }
@@ -198,7 +200,7 @@ namespace PaperCutPrinterInstallation
                 var messages = Extensions.EnumerateExceptNull([d1, d2]);
                 LastResult = string.Join("\r\n", messages).Trim("\r\n".ToCharArray());
 
-                return true;
+                return await CheckIsInstalledWindows();
             }
             catch (Exception ex) 
             {
@@ -218,7 +220,7 @@ namespace PaperCutPrinterInstallation
                 {
                     using (var stream = await client.GetStreamAsync(url))
                     {
-                        using (var fileStream = new FileStream(filePath, FileMode.OpenOrCreate))
+                        using (var fileStream = new FileStream(filePath, FileMode.Create))
                         {
                             await stream.CopyToAsync(fileStream);
                             return filePath;
@@ -226,8 +228,9 @@ namespace PaperCutPrinterInstallation
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LastResult = $"{ex.Message}{ex.InnerException?.Message}";
             }
             return string.Empty;
         }

@@ -49,7 +49,7 @@ namespace PaperCutPrinterInstallation
             {
                 // Values inside single-quoted PowerShell strings must have their quotes doubled,
                 // otherwise a name with an apostrophe would end the string early.
-                ProcessStartInfo processStartInfo = consoleHandler.GetPowerShellStartInfo($"(Get-Content -Path '{QuotePowerShell(regFileTemplatePath)}').Replace('PRINTERNAMEVARIABLE','{QuotePowerShell(PrinterName)}') | Set-Content -Path \"{configExportPath}\" -Force;");
+                ProcessStartInfo processStartInfo = consoleHandler.GetPowerShellStartInfo($"(Get-Content -Path '{QuotePowerShell(regFileTemplatePath)}').Replace('PRINTERNAMEVARIABLE','{QuotePowerShell(PrinterName)}') | Set-Content -Path '{QuotePowerShell(configExportPath)}' -Force;");
                 await consoleHandler.GetShellResult(processStartInfo, false);
             }
         }
@@ -184,9 +184,9 @@ namespace PaperCutPrinterInstallation
             {
                 LastResult = result;
             }
-            // This is a substring match on the lpstat listing, so a queue whose name contains this
-            // one also matches.
-            return result?.Contains(name) ?? false;
+            // The name must stand as a whole word in the lpstat listing, so a queue whose name
+            // only contains this one does not match.
+            return result?.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries).Contains(name) ?? false;
         }
 
         [SupportedOSPlatform("windows")]
@@ -233,7 +233,7 @@ namespace PaperCutPrinterInstallation
                 ConsoleHandler consoleHandler = new ();
                 // /reg:64 writes to the 64-bit registry view, so a 32-bit process still reaches
                 // the same keys.
-                var processStartInfo = consoleHandler.GetShellStartInfo("reg.exe", $"import {ConfigExportFilePath} /reg:64");
+                var processStartInfo = consoleHandler.GetShellStartInfo("reg.exe", $"import \"{ConfigExportFilePath}\" /reg:64");
                 string? result = await consoleHandler.GetShellResult(processStartInfo);
                 
                 // Success is judged by the check afterwards, not by the output of reg.exe.

@@ -607,7 +607,7 @@ namespace PaperCutPrinterInstallation.ViewModels
                     {
                         await Init();
                     }
-                    this.RaisePropertyChanged(nameof(isDriverMissing));
+                    this.RaisePropertyChanged(nameof(IsDriverMissing));
                 }
                 catch (Exception)
                 {

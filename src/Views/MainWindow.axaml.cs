@@ -16,6 +16,7 @@ public partial class MainWindow : Window, ICloseable
 
     protected sealed override async void OnOpened(EventArgs l)
     {
+        base.OnOpened(l);
         await FocusOnRelevantControl();
     }
 

@@ -92,10 +92,12 @@ public class PaperCutServerTests : IClassFixture<PaperCutServerFixture>
         {
             var (_, model) = await TestApp.StartAsync();
             Assert.Equal(Definitions.DriverNotFoundText, model.DriverInstallStateText);
+            // A longer file of the same name left behind must not keep its tail.
+            File.WriteAllText(driverFile, new string('#', 4096));
 
             await model.OnInstallDriverClick.Execute();
 
-            Assert.True(File.Exists(driverFile));
+            Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "files", Definitions.DriverFileNameLinuxC5510)), File.ReadAllText(driverFile));
             Assert.Equal(Definitions.DriverFoundText, model.DriverInstallStateText);
         }
         finally
