@@ -25,9 +25,9 @@ namespace PaperCutPrinterInstallation
         internal string LastResult { get; private set; } = string.Empty;
         private string printerPostfix = string.Empty;
 
-        public PrinterInstaller(string l)
+        public PrinterInstaller(string username)
         {
-            printerPostfix = l.IsNotNullOrEmpty() ? " " + l.Split('@').First() : string.Empty;
+            printerPostfix = username.IsNotNullOrEmpty() ? " " + username.Split('@').First() : string.Empty;
         }
 
         /// <summary>
@@ -203,13 +203,13 @@ namespace PaperCutPrinterInstallation
             {
                 // The first registry key header in the file decides which key must exist under
                 // HKEY_LOCAL_MACHINE.
-                string? lines = File.ReadAllLines(ConfigExportFilePath).FirstOrDefault(l => l.StartsWith("[HKEY"));
+                string? keyLine = File.ReadAllLines(ConfigExportFilePath).FirstOrDefault(l => l.StartsWith("[HKEY"));
 
-                if (lines is not null)
+                if (keyLine is not null)
                 {
                     // "[HKEY_LOCAL_MACHINE\SOFTWARE\X]" becomes "SOFTWARE\X", the form OpenSubKey
                     // expects.
-                    var subkey = lines.Trim(new[] { '[', ']' }).Replace("HKEY_LOCAL_MACHINE\\", "");
+                    var subkey = keyLine.Trim(new[] { '[', ']' }).Replace("HKEY_LOCAL_MACHINE\\", "");
 
                     return Registry.LocalMachine.OpenSubKey(subkey) is not null;
                 }

@@ -24,17 +24,16 @@ namespace PaperCutPrinterInstallation
         }
 
         /// <summary>
-        /// The field name is built from the prefix, then the OS name when includeArchitecture is
-        /// true, then the printer type name. A missing field gives default: null for strings and 0
-        /// for ints.
+        /// The field name is built from the prefix, then the OS name when includeOS is true, then
+        /// the printer type name. A missing field gives default: null for strings and 0 for ints.
         /// </summary>
-        private static T? GetCustomFieldValue<T>(string fieldName, bool includeArchitecture = true)
+        private static T? GetCustomFieldValue<T>(string fieldName, bool includeOS = true)
         {
-            var osSpecificField = fieldName + (includeArchitecture ? OS.ToString() : string.Empty) + PrinterType.ToString();
-            var driverMacNameField = typeof(Definitions).GetField(osSpecificField, BindingFlags.Static | BindingFlags.NonPublic);
-            var driverMacName = driverMacNameField?.GetValue(null);
+            var fullFieldName = fieldName + (includeOS ? OS.ToString() : string.Empty) + PrinterType.ToString();
+            var field = typeof(Definitions).GetField(fullFieldName, BindingFlags.Static | BindingFlags.NonPublic);
+            var value = field?.GetValue(null);
             // This cast throws when the field exists but holds another type than T.
-            return driverMacName is null ? default : (T)driverMacName;
+            return value is null ? default : (T)value;
         }
 
         /// <summary>

@@ -377,7 +377,7 @@ namespace PaperCutPrinterInstallation.ViewModels
             return this.WhenAnyValue(
                 x => x.IsDriverMissing,
                 x => x.IsCurrentDriverVersionInstalled,
-                (driverMissing, driverUpdateNeeded) => driverMissing == true || driverUpdateNeeded == false);
+                (driverMissing, currentVersionInstalled) => driverMissing == true || currentVersionInstalled == false);
         }
 
 
@@ -385,7 +385,7 @@ namespace PaperCutPrinterInstallation.ViewModels
         {
 
             return this.WhenAnyValue(x => x.IsSettingsRegMissing, x => x.IsCurrentUrlAvailable,
-                (check1, check2) => check1 == true && check2 == true);
+                (settingsMissing, urlAvailable) => settingsMissing == true && urlAvailable == true);
         }
 
         public IObservable<bool> CanExecuteCreatePrinter()
@@ -393,14 +393,14 @@ namespace PaperCutPrinterInstallation.ViewModels
             // Creating the printer needs a received URL and an installed driver, and only while
             // the printer is still missing.
             return this.WhenAnyValue(x => x.IsPrinterMissing, x => x.IsCurrentUrlAvailable, x => x.IsDriverMissing,
-                (check1, check2, check3) => check1 == true && check2 == true && check3 == false);
+                (printerMissing, urlAvailable, driverMissing) => printerMissing == true && urlAvailable == true && driverMissing == false);
         }
 
         public IObservable<bool> CanExecutePlotterEeg()
         {
             // Once the click count reaches the threshold the hidden command disables itself, so
             // plotter mode cannot be entered twice.
-            return this.WhenAnyValue(x => x.CountOfHiddenPlotterClicks, check => check < NumberOfClicksNeededForPlotterMode);
+            return this.WhenAnyValue(x => x.CountOfHiddenPlotterClicks, clicks => clicks < NumberOfClicksNeededForPlotterMode);
         }
 
         private IEnumerable<string> GetPrinterDescriptions()

@@ -14,9 +14,9 @@ public partial class MainWindow : Window, ICloseable
         InitializeComponent();
     }
 
-    protected sealed override async void OnOpened(EventArgs l)
+    protected sealed override async void OnOpened(EventArgs e)
     {
-        base.OnOpened(l);
+        base.OnOpened(e);
         await FocusOnRelevantControl();
     }
 
