@@ -206,7 +206,7 @@ namespace PaperCutPrinterInstallation.ViewModels
 
                     if (!currentDriverMajorParsedSuccessfully)
                     {
-                        currentDriverMajorParsed = 9999;
+                        currentDriverMajorParsed = Definitions.MaxDriverVersionPart;
                     }
 
                     var currentDriverMinor = CurrentDriverVersion.Split(".").Skip(1).Take(1).FirstOrDefault();
@@ -216,7 +216,7 @@ namespace PaperCutPrinterInstallation.ViewModels
 
                     if (!currentDriverMinorParsedSuccessfully)
                     {
-                        currentDriverMinorParsed = 9999;
+                        currentDriverMinorParsed = Definitions.MaxDriverVersionPart;
                     }
 
                     var packageMajor = PrinterProperties.GetMajorVersion;
@@ -283,9 +283,9 @@ namespace PaperCutPrinterInstallation.ViewModels
         {
             get
             {
-                if (IsDriverMissing) return "Treiber nicht installiert";
+                if (IsDriverMissing) return Definitions.DriverNotFoundText;
 
-                return (IsCurrentDriverVersionInstalled ? "Treiber vorhanden" : "Treiber alt") +
+                return (IsCurrentDriverVersionInstalled ? Definitions.DriverFoundText : Definitions.DriverOutdatedText) +
                        (CurrentDriverVersion.IsNotNullOrEmpty() ? " - " + CurrentDriverVersion : string.Empty);
             }
         }
@@ -294,7 +294,7 @@ namespace PaperCutPrinterInstallation.ViewModels
         {
             get
             {
-                return "Einstellungen setzen nicht möglich";
+                return Definitions.SettingsNotWorkingText;
             }
         }
 
@@ -302,7 +302,7 @@ namespace PaperCutPrinterInstallation.ViewModels
         {
             get
             {
-                return IsPrinterMissing ? "Drucker nicht installiert" : "Drucker vorhanden";
+                return IsPrinterMissing ? Definitions.PrinterNotFoundText : Definitions.PrinterFoundText;
             }
         }
         /// <summary>
@@ -451,7 +451,7 @@ namespace PaperCutPrinterInstallation.ViewModels
                 {
                     // Error or timeout text can still contain a queue name, so it is shown but not
                     // kept as the URL.
-                    if (printerUrl.DoesNotContain("Error") && printerUrl.DoesNotContain("Timeout"))
+                    if (printerUrl.DoesNotContain(Definitions.ErrorPrefix) && printerUrl.DoesNotContain(Definitions.ErrorTimeout))
                     {
                         CurrentReceivedUrl = printerUrl; // only overwrite the url if there was no error message
                     }
