@@ -78,9 +78,6 @@ namespace PaperCutPrinterInstallation
         }
         internal async Task<bool> InstallMac()
         {
-            var driverPackage = PrinterProperties.GetDriverMacPackageName;
-
-
             var filePath = await DownloadDriverMac();
 
 
@@ -120,7 +117,6 @@ namespace PaperCutPrinterInstallation
         internal async Task<bool> InstallWindows()
         {
             var url = PrinterProperties.GetDriverDownloadUrl;
-            var printerTypeExtractionPathPart = PrinterProperties.GetDriverExtractionPath;
 
             var driverPackagePath = await DownloadDriverWindows(url);
             var driverPackageExtractedPath = ExtractDownloadedDriverFilesWindows(driverPackagePath);
@@ -190,14 +186,12 @@ namespace PaperCutPrinterInstallation
                     @"C:\Windows\System32\pnputil.exe",
                     $"""/add-driver "{pathToUnpackedDriver}\{driverPackagePath}\{driverPackageName}" /install""");
                 var out_pnputil = await handler.GetShellResult(arguments_pnputil, true);
-                var d1 = out_pnputil;
 
                 // add to the store (last chance) - powershell
                 ProcessStartInfo arguments = handler.GetPowerShellStartInfo($"Add-PrinterDriver -Name '{printerDriverName?.Replace("'", "''")}' | Out-String");
                 var out_powershell = await handler.GetShellResult(arguments, false);
-                var d2 = out_powershell;
 
-                var messages = Extensions.EnumerateExceptNull([d1, d2]);
+                var messages = Extensions.EnumerateExceptNull([out_pnputil, out_powershell]);
                 LastResult = string.Join("\r\n", messages).Trim("\r\n".ToCharArray());
 
                 return await CheckIsInstalledWindows();

@@ -9,7 +9,7 @@ namespace PaperCutPrinterInstallation
         /// The template always goes to the same TEMP path, so each call overwrites the previous
         /// file.
         /// </summary>
-        private static readonly string RegFilePath = Environment.GetEnvironmentVariable("TEMP") + $"\\{"printconfigtemplate.reg"}";
+        private static readonly string RegFilePath = Environment.GetEnvironmentVariable("TEMP") + "\\printconfigtemplate.reg";
 
         /// <summary>
         /// Decoded on every access, so each write produces the same bytes.
